@@ -17,6 +17,7 @@ namespace EquipHost
             Assembly plugin = Assembly.Load("Zenrolor.Equip.FictitiousPlc");
             BaseEquip equip = (BaseEquip)Activator.CreateInstance(plugin.GetType("Zenrolor.Equip.FictitiousPlc." + args[0] + ".Equip", true));
             equip.Main = new EquipMain { ConnType = new ConnType { SQLiteFileFullPath = Environment.GetEnvironmentVariable("SQLITE_FILE") ?? string.Empty } };
+            equip.Open();
             bool ret;
             if (args[1] == "read")
             {

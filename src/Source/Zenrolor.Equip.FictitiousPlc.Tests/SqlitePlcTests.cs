@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 using Zenrolor.Codd.Session;
@@ -67,6 +68,33 @@ namespace Zenrolor.Equip.FictitiousPlc.Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void OpenWithoutTheProviderFails()
+        {
+            if (Environment.GetEnvironmentVariable("PLC_TEST_UNDER_DOTNET") != null)
+            {
+                string fileName = Path.GetTempFileName();
+                Assert.False(NewSqliteEquip(fileName).Open());
+                File.Delete(fileName);
+                return;
+            }
+            // A provider once loaded stays loaded, so the case runs again in a process of its own.
+            // Started by dotnet, it looks for DynamicLib beside dotnet, where there is none.
+            ProcessStartInfo start = new ProcessStartInfo("dotnet");
+            start.ArgumentList.Add("exec");
+            start.ArgumentList.Add(typeof(SqlitePlcTests).Assembly.Location);
+            start.ArgumentList.Add("-method");
+            start.ArgumentList.Add(typeof(SqlitePlcTests).FullName + "." + nameof(OpenWithoutTheProviderFails));
+            start.Environment["PLC_TEST_UNDER_DOTNET"] = "1";
+            start.RedirectStandardOutput = true;
+            using (Process child = Process.Start(start))
+            {
+                child.StandardOutput.ReadToEnd();
+                child.WaitForExit();
+                Assert.Equal(0, child.ExitCode);
             }
         }
     }

@@ -19,6 +19,8 @@ namespace Zenrolor.Equip.FictitiousPlc.SqlitePlc.Default
                     return isOpened;
                 }
                 DbHelper db = DbHelperFactory.Instance.NewDbHelper();
+                if (db == null)
+                    return false;
                 string sql = "select tbl_name from sqlite_master where type='table' limit 1";
                 db.CommandText = sql;
                 object result = db.ToScalar();

@@ -27,6 +27,8 @@ namespace Zenrolor.Equip.FictitiousPlc.SqlitePlc.Sqlite
                 {
                     db = DbHelperFactory.Instance.NewDbHelper();
                 }
+                if (db == null)
+                    return false;
                 string sql = "select tbl_name from sqlite_master where type='table' limit 1";
                 db.CommandText = sql;
                 object result = db.ToScalar();
