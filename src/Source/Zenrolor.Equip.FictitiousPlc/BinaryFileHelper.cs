@@ -14,10 +14,10 @@ namespace Zenrolor.Equip.FictitiousPlc
         {
             try
             {
-                string ch = Process.GetCurrentProcess().MainModule.FileName;
-                ch = new FileInfo(ch).Directory.FullName;
+                string curPath = Process.GetCurrentProcess().MainModule.FileName;
+                curPath = new FileInfo(curPath).Directory.FullName;
 
-                filePath = Path.Combine(ch, "Data", "PlcData", "PlcData.dat");
+                filePath = Path.Combine(curPath, "Data", "PlcData", "PlcData.dat");
             }
             catch (Exception ex)
             {

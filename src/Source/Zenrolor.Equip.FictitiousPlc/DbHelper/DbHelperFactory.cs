@@ -11,14 +11,14 @@ namespace Zenrolor.Equip.FictitiousPlc
 
     public class DbHelperFactory
     {
-        private static DbHelperFactory _this;
+        private static DbHelperFactory _instance;
         public static DbHelperFactory Instance
         {
             get
             {
-                if (_this == null)
-                    _this = new DbHelperFactory();
-                return _this;
+                if (_instance == null)
+                    _instance = new DbHelperFactory();
+                return _instance;
             }
         }
 
@@ -78,7 +78,7 @@ namespace Zenrolor.Equip.FictitiousPlc
             }
 
             CreatNullFile(fileName);
-            string csPath = "Data Source=" + fileName;
+            string connectionString = "Data Source=" + fileName;
             string dllPath = Path.Combine(curPath, "DynamicLib", "DataBase", "System.Data.SQLite", GetWinVersion(), "bin", "System.Data.SQLite.dll");
             string providerName = "System.Data.SQLite.SQLiteFactory";
             var dpf = CreateDbProviderFactory(dllPath, providerName);
@@ -87,7 +87,7 @@ namespace Zenrolor.Equip.FictitiousPlc
                 ICSharpCode.Core.LoggingService.Error("创建SQLite DbHelper失败，DbProviderFactory创建失败。");
                 return null;
             }
-            var session = new DbSession(dpf, csPath);
+            var session = new DbSession(dpf, connectionString);
             return new DbHelper(session);
         }
 
