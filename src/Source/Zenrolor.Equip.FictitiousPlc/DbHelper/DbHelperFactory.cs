@@ -59,8 +59,7 @@ namespace Zenrolor.Equip.FictitiousPlc
 
         public string GetWinVersion()
         {
-            bool isos64 = Environment.Is64BitOperatingSystem;
-            if (isos64)
+            if (Environment.Is64BitOperatingSystem)
             {
                 return "64";
             }
